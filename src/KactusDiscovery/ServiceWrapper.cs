@@ -1,0 +1,17 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        // valueA: host name of the application server; valueB: its port.
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+        }
+    }
+}
