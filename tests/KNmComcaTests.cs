@@ -29,7 +29,7 @@ namespace KNmComcaBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_AnswersTheUser_OrTheServersErrorForAnEmptyUser()
+        public void ProgramLogin_AnswersTheUser_OrAnErrorForAnEmptyUserOrALostServer()
         {
             object dataOut;
             string error;
@@ -37,6 +37,10 @@ namespace KNmComcaBD.Tests
             Assert.Equal("User is empty", error);
             Assert.Equal(0, comca.ProgramLogin(new object[] { "admin", "secret" }, out dataOut, out error));
             Assert.Equal(new object[] { "admin" }, (object[])dataOut);
+            server.Dispose();
+            Assert.Equal(1, comca.ProgramLogin(new object[] { "admin", "secret" }, out dataOut, out error));
+            Assert.NotEmpty(error);
+            server.Start();
         }
 
         [Fact]
