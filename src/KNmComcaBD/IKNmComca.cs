@@ -8,7 +8,7 @@ namespace KNmComcaBD
     [GuidAttribute("FFE7C7E4-45B7-4D75-9FE8-8E68806E551A")]
     public interface IKNmComca
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

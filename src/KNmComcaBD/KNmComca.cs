@@ -14,8 +14,8 @@ namespace KNmComcaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -473,19 +473,19 @@ namespace KNmComcaBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<IKNmComcaWCF> sWrap = new KactusDiscovery.ServiceWrapper<IKNmComcaWCF>(valueA, valueB);
-            com = ((IKNmComcaWCF)(sWrap.Channel));
+            g_host = host;
+            g_port = port;
+            KactusDiscovery.ServiceWrapper<IKNmComcaWCF> sWrap = new KactusDiscovery.ServiceWrapper<IKNmComcaWCF>(host, port);
+            com = sWrap.Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

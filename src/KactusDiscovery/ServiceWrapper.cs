@@ -6,11 +6,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        // valueA: host name of the application server; valueB: its port.
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress address = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1));
+            EndpointAddress address = new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name.Substring(1));
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
     }
