@@ -232,9 +232,8 @@ namespace KNmComcaBD
             try
             {
                 this.g_data_in = p_data_in;
-                object[] objdataIN = ((object[])(p_data_in));
                 object[] objDataOUT;
-                int intReturn = this.com.ProgramLogin(objdataIN, out objDataOUT, out p_txtError);
+                int intReturn = this.com.ProgramLogin((object[])p_data_in, out objDataOUT, out p_txtError);
                 p_data_out = objDataOUT;
                 return intReturn;
             }
@@ -347,10 +346,8 @@ namespace KNmComcaBD
         {
             try
             {
-                object[] objdataIN;
-                objdataIN = ((object[])(pArrPrograma));
                 object[] objDataOUT;
-                this.com.BuscarPathProgramaArreglo(objdataIN, pStParams, pStTipUsua, pStCodUsua, out objDataOUT);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out objDataOUT);
                 pDataOUT = objDataOUT;
             }
             catch (FaultException ex)
@@ -374,10 +371,7 @@ namespace KNmComcaBD
         {
             try
             {
-                object[] objdataIN;
-                objdataIN = ((object[])(pDataIN));                
-                int intReturn = this.com.GenerarRMT(objdataIN);
-                return intReturn;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -401,9 +395,7 @@ namespace KNmComcaBD
         {
             try
             {
-                object[] objdataIN;
-                objdataIN = ((object[])(pDataIN));                
-                this.com.AsignaEmpresa(objdataIN);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -427,10 +419,8 @@ namespace KNmComcaBD
         {
             try
             {
-                object[] objdataIN;
-                objdataIN = ((object[])(pDataIN));
                 object[] objDataOUT;
-                int intReturn = this.com.EjecutarSQL(objdataIN, out objDataOUT, out pStError);
+                int intReturn = this.com.EjecutarSQL((object[])pDataIN, out objDataOUT, out pStError);
                 pDataOUT = objDataOUT;
                 return intReturn;
             }
@@ -441,20 +431,16 @@ namespace KNmComcaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] objdataIN;
-                objdataIN = ((object[])(pDataIN));
                 object[] objDataOUT;
-                int intReturn = this.com.EjecutarSQL(objdataIN, out objDataOUT, out pStError);
+                int intReturn = this.com.EjecutarSQL((object[])pDataIN, out objDataOUT, out pStError);
                 pDataOUT = objDataOUT;
                 return intReturn;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] objdataIN;
-                objdataIN = ((object[])(pDataIN));
                 object[] objDataOUT;
-                int intReturn = this.com.EjecutarSQL(objdataIN, out objDataOUT, out pStError);
+                int intReturn = this.com.EjecutarSQL((object[])pDataIN, out objDataOUT, out pStError);
                 pDataOUT = objDataOUT;
                 return intReturn;
             }
